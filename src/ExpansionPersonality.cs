@@ -1,0 +1,11 @@
+/// <summary>
+/// Members take the implicit values 0 to 3 in declaration order.
+/// </summary>
+public enum ExpansionPersonality
+{
+    Militaristic,
+    Opportunistic,
+    Economic,
+    Isolationalist,
+
+}
