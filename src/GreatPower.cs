@@ -251,7 +251,7 @@ public class GreatPower : ScriptableObject
                 }
             }
         }
-        else if (expansionPersonality==ExpansionPersonality.Military){
+        else if (expansionPersonality==ExpansionPersonality.Militaristic){
             // Military powers hold at most one conquest in progress at a time.
             if (conquests.Count<1)
             {

@@ -505,6 +505,7 @@ public class World : MonoBehaviour
 	/// <param name="value"></param>
 	public void Log(UnityEngine.Object subject, string message, string type = "", float value = 0)
 	{
+		Debug.Log(subject.name + ": " + message);
 	}
 
 	/// <summary>

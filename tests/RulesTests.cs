@@ -1,0 +1,130 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The yearly rules of territories and great powers, through the game's own classes and no data files.
+public class RulesTests
+{
+    readonly World world = new GameObject("World").AddComponent<World>();
+
+    GreatPower Power(ExpansionPersonality personality)
+    {
+        var power = ScriptableObject.CreateInstance<GreatPower>();
+        power.name = "Power " + world.greatPowers.Count;
+        power.world = world;
+        power.expansionPersonality = personality;
+        world.greatPowers.Add(power);
+        return power;
+    }
+
+    Territory Land(GreatPower owner, float population)
+    {
+        var territory = ScriptableObject.CreateInstance<Territory>();
+        territory.name = "Land " + world.territories.Count;
+        territory.world = world;
+        territory.population = population;
+        if (owner != null)
+        {
+            territory.greatPower = owner;
+            owner.territories.Add(territory);
+        }
+        world.territories.Add(territory);
+        return territory;
+    }
+
+    [Fact]
+    public void TerritoryYearGrowsAndProducesNoMoreIndustryThanItsResources()
+    {
+        var land = Land(null, 10);
+        land.populationGrowth = 0.1f;
+        land.resources = 5;
+
+        land.TickStart();
+
+        Assert.Equal(11, land.population, 3);
+        // Services make round(11 × 0.8) = 9; industry would make 9 too but only 5 resources are left.
+        Assert.Equal(14, land.goods);
+        Assert.Equal(14, land.tickGoodsProduced);
+        Assert.Equal(0, land.resources);
+    }
+
+    [Fact]
+    public void TerritoryYearStarvesWhenUnfedAndBuysTechWithItsSurplus()
+    {
+        var hungry = Land(null, 10);
+        hungry.goods = 4;
+        var rich = Land(null, 10);
+        rich.goods = 120;
+
+        hungry.TickEnd();
+        rich.TickEnd();
+
+        Assert.Equal(7, hungry.population);
+        Assert.Equal(0, hungry.goods);
+        Assert.Equal(2, rich.techLevel);
+        Assert.Equal(10, rich.goods);
+    }
+
+    [Fact]
+    public void PowerTaxesItsTerritoriesAndShrinksTheArmyItCannotPay()
+    {
+        var power = Power(ExpansionPersonality.Isolationalist);
+        var land = Land(power, 10);
+        land.tickGoodsProduced = 100;
+        land.goods = 100;
+        land.techLevel = 3;
+        power.taxRate = 0.15f;
+        power.army = 20;
+
+        power.TickStart();
+
+        Assert.Equal(15, power.tickTaxGoods);
+        Assert.Equal(85, land.goods);
+        Assert.Equal(3, power.techLevel);
+
+        power.TickEnd();
+
+        Assert.Equal(15, power.army);
+        Assert.Equal(0.16f, power.taxRate, 3);
+    }
+
+    [Fact]
+    public void AttackKillsATenthOfTheTargetAndCostsTheLoserArmy()
+    {
+        var attacker = Power(ExpansionPersonality.Isolationalist);
+        var weak = Land(null, 50);
+        var strong = Land(null, 50);
+        strong.nationalArmyRate = 0.5f;
+        attacker.army = 100;
+
+        Assert.True(attacker.Attack(weak));
+        Assert.Equal(100, attacker.army);
+        Assert.False(attacker.Attack(strong));
+        Assert.Equal(90, attacker.army);
+
+        Assert.Equal(45, weak.population, 3);
+        Assert.Equal(5, weak.unnaturalDeaths);
+        Assert.Equal(5, strong.unnaturalDeaths);
+        Assert.Equal(10, world.unnaturalDeaths);
+    }
+
+    [Fact]
+    public void MilitaristicPowerConquersAWeakNeighbour()
+    {
+        world.articlesText["sim1"] = Enumerable.Repeat(string.Empty, 8).ToList();
+        var power = Power(ExpansionPersonality.Militaristic);
+        var home = Land(power, 10);
+        var target = Land(null, 10);
+        home.borders.Add(target);
+        target.borders.Add(home);
+        power.army = 20;
+        power.tickTaxGoods = 30;
+
+        power.TickEnd();
+
+        Assert.Same(power, target.greatPower);
+        Assert.Contains(target, power.territories);
+        Assert.Same(target, power.conquests.Single().territory);
+        Assert.Single(world.articles);
+    }
+}
