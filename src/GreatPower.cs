@@ -400,6 +400,7 @@ public class GreatPower : ScriptableObject
                 var pick = new Conquest();
                 pick.greatPower = this;
                 pick.territory = target;
+                target.conquest = pick;
                 territories.Add(target);
                 target.greatPower = this;
 

@@ -226,6 +226,13 @@ public class World : MonoBehaviour
 		hisfrancia.relations.Add(hisfrancia, 0f);
 		hisfrancia.relations.Add(germania, -0.6f);
 		hisfrancia.awakenedPublicOpinion = 0.25f;
+		// Great Brittain
+		greatBritain.relations.Add(usa, 0.25f);
+		greatBritain.relations.Add(russia, 0.25f);
+		greatBritain.relations.Add(china, -0.25f);
+		greatBritain.relations.Add(greatBritain, 0f);
+		greatBritain.relations.Add(hisfrancia, -0.25f);
+		greatBritain.relations.Add(germania, 0f);
 
 
 
