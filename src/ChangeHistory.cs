@@ -20,9 +20,10 @@ public class ChangeHistory : MonoBehaviour
 
     void OnClick()
     {
-        // The change is recorded before the simulation runs to 2000 so that it affects the
-        // outcome.
+        // The change is recorded before the century is replayed from 1900 to 2000 so that it
+        // affects the outcome.
         world.AddChange(change, amount, targetSelectName);
+        world.Reset();
         world.SetYear(2000);
         nextMenu.SetActive(true);
         transform.parent.parent.gameObject.SetActive(false);

@@ -166,20 +166,18 @@ public class GreatPower : ScriptableObject
             Log(inc + " awakened army units recruited.");
             foreach (var territory in territories)
             {
-                // territory.awakened / awakenedTotalPopulation is integer division, so the result
-                // is 0 unless one territory holds all the awakened population.
-                territory.awakened-=inc*100*(awakenedTotalPopulation==0?0:(territory.awakened/awakenedTotalPopulation));
+                // Each territory gives up its share of the awakened population.
+                territory.awakened-=Mathf.RoundToInt(inc*100*(awakenedTotalPopulation==0?0:((float)territory.awakened/awakenedTotalPopulation)));
             }
         }
         else if (newAwakenedArmy-awakenedArmy<-1)
         {
-            // Operator precedence applies the -0.25 factor to awakenedArmy alone, not to the
-            // difference.
-            var destruct = Mathf.FloorToInt(newAwakenedArmy-awakenedArmy * -0.25f);
+            // A quarter of the difference is disbanded, and returned to each territory by its share.
+            var destruct = Mathf.FloorToInt((newAwakenedArmy-awakenedArmy) * -0.25f);
             awakenedArmy-=destruct;
             foreach (var territory in territories)
             {
-                territory.awakened+=destruct*100*(awakenedTotalPopulation==0?0:(territory.awakened/awakenedTotalPopulation));
+                territory.awakened+=Mathf.RoundToInt(destruct*100*(awakenedTotalPopulation==0?0:((float)territory.awakened/awakenedTotalPopulation)));
             }
         }
 

@@ -127,4 +127,39 @@ public class RulesTests
         Assert.Same(target, power.conquests.Single().territory);
         Assert.Single(world.articles);
     }
+
+    [Fact]
+    public void RecruitsAreTakenFromEachTerritoryByItsShare()
+    {
+        var power = Power(ExpansionPersonality.Isolationalist);
+        var first = Land(power, 10);
+        var second = Land(power, 10);
+        first.awakened = 600;
+        second.awakened = 400;
+
+        power.TickEnd();
+
+        // 1000 awakened at 0.2 recruitment call for 2 units, 100 awakened each.
+        Assert.Equal(2, power.awakenedArmy);
+        Assert.Equal(480, first.awakened);
+        Assert.Equal(320, second.awakened);
+    }
+
+    [Fact]
+    public void DisbandingReturnsAQuarterOfTheDifferenceByShare()
+    {
+        var power = Power(ExpansionPersonality.Isolationalist);
+        var first = Land(power, 10);
+        var second = Land(power, 10);
+        first.awakened = 27000;
+        second.awakened = 18000;
+        power.awakenedArmy = 100;
+
+        power.TickEnd();
+
+        // The target is 90 units: a quarter of the 10 too many, floored, is disbanded.
+        Assert.Equal(98, power.awakenedArmy);
+        Assert.Equal(27120, first.awakened);
+        Assert.Equal(18080, second.awakened);
+    }
 }

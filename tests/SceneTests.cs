@@ -158,11 +158,22 @@ public class SceneTests
         var change = world.changes.Single();
         Assert.Equal(("leader-type", 3f, "Russia"), (change.change, change.amount, change.target));
         Assert.Equal(2000, world.year);
+        Assert.Equal(ExpansionPersonality.Isolationalist, Power("Russia").expansionPersonality);
         Assert.True(Shown("Future"));
         Assert.False(Any("Choices").activeSelf);
         Assert.True(Any("Who").activeSelf);
         Assert.Equal("I should go to... ", Text("Plan"));
         Assert.False(Any("Submit").GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void SecondChangeReplaysTheCenturyAgain()
+    {
+        OpenChoices();
+        Click("Russia", "Isolationist", "Submit", "Jump", "Russia", "Opportunist", "Submit");
+
+        Assert.Equal(2, world.changes.Count);
+        Assert.Equal(ExpansionPersonality.Opportunistic, Power("Russia").expansionPersonality);
     }
 
     [Fact]
