@@ -442,10 +442,10 @@ public class GreatPower : ScriptableObject
         //Defender advantage.
         targetDefence*=1.2f;
 
-        // With non-negative strengths both modifiers are always 1, so every attack kills 10% of
-        // the territory's population.
-        var targetStrengthMod = (this.armyStrength >= 0) ? 1 : Mathf.Min(1, targetDefence / this.armyStrength);
-        var selfStrengthMod = (targetDefence >= 0) ? 1 : Mathf.Min(1, this.armyStrength / targetDefence);
+        // Each modifier is the weaker side's strength over the stronger's, or 1 when the divisor is
+        // not positive.
+        var targetStrengthMod = (this.armyStrength <= 0) ? 1 : Mathf.Min(1, targetDefence / this.armyStrength);
+        var selfStrengthMod = (targetDefence <= 0) ? 1 : Mathf.Min(1, this.armyStrength / targetDefence);
 
         //Cannot measure deaths reliably without calculating for overlaps... so just use total population lost.
         float deathsCommitted = 0, armyLossesCommitted = 0;
@@ -455,8 +455,8 @@ public class GreatPower : ScriptableObject
         if (targetDefence < armyStrength)
         {
             deathsCommitted = t.population * (0.1f * targetStrengthMod);
-            // When targetStrengthMod is 1, a winning attack costs the attacker no army; a failed
-            // attack costs 10%.
+            // A winning attack costs the attacker a tenth of (1 - targetStrengthMod) of its army; a
+            // failed attack costs a tenth of selfStrengthMod.
             armyLossesCommitted = 0.1f * (1 - targetStrengthMod);
             Log("Attack successful, " + deathsCommitted + " civilian deaths.");
         }
@@ -474,9 +474,7 @@ public class GreatPower : ScriptableObject
         //Apply losses.
         t.population -= deathsCommitted;
         t.unnaturalDeaths+=Mathf.RoundToInt(deathsCommitted);
-        // The territory total is rounded but the world total is floored, so the two can differ by
-        // one per attack.
-        world.unnaturalDeaths+=Mathf.FloorToInt(deathsCommitted);
+        world.unnaturalDeaths+=Mathf.RoundToInt(deathsCommitted);
 
         //Was it a success?
         return targetDefence < armyStrength;

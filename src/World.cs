@@ -124,6 +124,7 @@ public class World : MonoBehaviour
 		greatPowers.Clear();
 		territories.Clear();
 		territoryVisuals.Clear();
+		articles.Clear();
 		// The year must be 1900 before CheckEvents("start"), since article s0 is only added in
 		// that year.
 		year = 1900;
@@ -863,7 +864,7 @@ public class World : MonoBehaviour
 
 	public void RunRandomSkirmish(GreatPower gp1, bool doSwitch = true)
 	{
-		var borders = territories.Where(x => x.greatPower != null && x.borders.Any(y => y.greatPower == gp1));
+		var borders = territories.Where(x => x.greatPower != null && x.greatPower != gp1 && x.borders.Any(y => y.greatPower == gp1));
 		if (borders.Count() == 0)
 		{
 			// The fallback excludes gp1's own territories and unowned ones.

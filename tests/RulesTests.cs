@@ -89,23 +89,27 @@ public class RulesTests
     }
 
     [Fact]
-    public void AttackKillsATenthOfTheTargetAndCostsTheLoserArmy()
+    public void AttackKillsAndCostsArmyByTheStrengthRatio()
     {
         var attacker = Power(ExpansionPersonality.Isolationalist);
-        var weak = Land(null, 50);
+        var weak = Land(null, 40);
+        weak.nationalArmyRate = 0.1f;
         var strong = Land(null, 50);
         strong.nationalArmyRate = 0.5f;
-        attacker.army = 100;
+        attacker.army = 96;
 
+        // 48 defence against 96: half of a tenth of the people die and the winner loses 5% of its army.
         Assert.True(attacker.Attack(weak));
-        Assert.Equal(100, attacker.army);
+        Assert.Equal(91, attacker.army);
+        Assert.Equal(38, weak.population, 3);
+        // 91 against 300 defence: the loser's losses and the deaths scale by 91/300.
         Assert.False(attacker.Attack(strong));
-        Assert.Equal(90, attacker.army);
+        Assert.Equal(88, attacker.army);
+        Assert.Equal(48.483f, strong.population, 3);
 
-        Assert.Equal(45, weak.population, 3);
-        Assert.Equal(5, weak.unnaturalDeaths);
-        Assert.Equal(5, strong.unnaturalDeaths);
-        Assert.Equal(10, world.unnaturalDeaths);
+        Assert.Equal(2, weak.unnaturalDeaths);
+        Assert.Equal(2, strong.unnaturalDeaths);
+        Assert.Equal(4, world.unnaturalDeaths);
     }
 
     [Fact]

@@ -95,12 +95,14 @@ public class SceneTests
         Assert.Equal(1950, world.year);
         var owners = Owners();
         var deaths = world.unnaturalDeaths;
+        var articles = world.articles.Count;
         scene.Slide(0.8f);
         scene.Slide(0.5f);
 
         Assert.Equal(1950, world.year);
         Assert.Equal(owners, Owners());
         Assert.Equal(deaths, world.unnaturalDeaths);
+        Assert.Equal(articles, world.articles.Count);
         Assert.Equal("News from 1920-1940", world.articleViewer.yearRangeLabel.text);
         Assert.Equal(world.articles.Last(article => article.isStoryEvent && article.year == 1940).header, world.articleViewer.storyHeader.text);
         Assert.Equal("blank", world.articleViewer.storyImage.sprite2D.name);
@@ -131,6 +133,15 @@ public class SceneTests
         Assert.NotEqual(owners, Owners());
         Assert.True(world.unnaturalDeaths > 0);
         Assert.Equal("Deaths: " + world.unnaturalDeaths + "M", Text("Deaths"));
+
+        // Germania's two territories border each other; a random skirmish attacks only others' land.
+        world.Reset();
+        var germania = Power("Germania");
+        for (int i = 0; i < 20; i++)
+        {
+            world.RunRandomSkirmish(germania, false);
+        }
+        Assert.All(germania.territories, territory => Assert.Equal(0, territory.unnaturalDeaths));
     }
 
     [Fact]
