@@ -437,9 +437,9 @@ public class World : MonoBehaviour
 			totalPopulation += Mathf.FloorToInt(t.population);
 		}
 		totalArmies = 0;
-		foreach (GreatPower t in greatPowers)
+		foreach (GreatPower gp in greatPowers)
 		{
-			totalArmies += t.armyStrength;
+			totalArmies += gp.armyStrength;
 		}
 		independentTerritories = territories.Count(x => x.greatPower == null);
 	}
@@ -625,20 +625,19 @@ public class World : MonoBehaviour
 			else if (worstRelation != null)
 			{
 				var otherGp = worstRelation.relations.Where(y => y.Value <= -0.75f).First().Key;
-				// The returned value is the number of skirmishes fought, and it fills {X}.
-				int deaths = RunRandomSkirmishesUntilDeath(greatPowers, 16);
-				AddArticle("s1_2", true, worstRelation, otherGp, null, deaths);
+				int fights = RunRandomSkirmishesUntilDeath(greatPowers, 16);
+				AddArticle("s1_2", true, worstRelation, otherGp, null, fights);
 			}
 			else if (badRelation != null)
 			{
 				var otherGp = badRelation.relations.Where(y => y.Value <= -0.5f).First().Key;
-				int deaths = RunRandomSkirmishesUntilDeath(greatPowers, 8);
-				AddArticle("s1_3", true, badRelation, otherGp, null, deaths);
+				int fights = RunRandomSkirmishesUntilDeath(greatPowers, 8);
+				AddArticle("s1_3", true, badRelation, otherGp, null, fights);
 			}
 			else //If somehow no one begins to hate anyone in the world, then there is a massive war
 			{
-				int deaths = RunRandomSkirmishesUntilDeath(greatPowers, 1);
-				AddArticle("s1_4", true, null, null, null, deaths);
+				int fights = RunRandomSkirmishesUntilDeath(greatPowers, 1);
+				AddArticle("s1_4", true, null, null, null, fights);
 			}
 		}
 		//The Age of All, Nazis + ChOsEn OnE
@@ -678,8 +677,8 @@ public class World : MonoBehaviour
 			}//If someone is kind of concerned, and someone is only slightly not concerned, they fight. 
 			else if (strongestNegative.awakenedPublicOpinion < 0 && strongestPositive.awakenedPublicOpinion > 0.25f)
 			{
-				int deaths = RunSkirmishesUntilDeath(strongestNegative, strongestPositive, 5);
-				AddArticle("s2_2", true, strongestNegative, strongestPositive, null, deaths);
+				int fights = RunSkirmishesUntilDeath(strongestNegative, strongestPositive, 5);
+				AddArticle("s2_2", true, strongestNegative, strongestPositive, null, fights);
 			}
 			else
 			{
@@ -739,9 +738,9 @@ public class World : MonoBehaviour
 		{
 			// This is a sum, not an average, but it has the same sign as the average, so the
 			// comparison with zero is unaffected.
-			float avgOpinion = greatPowers.Sum(x => x.awakenedPublicOpinion);
+			float totalOpinion = greatPowers.Sum(x => x.awakenedPublicOpinion);
 			GreatPower pos = greatPowers.Where(x => x.awakenedPublicOpinion > 0).OrderByDescending(x => x.awakenedPublicOpinion).FirstOrDefault();
-			if (avgOpinion > 0)
+			if (totalOpinion > 0)
 			{
 				unnaturalDeaths += 1;
 				foreach (GreatPower gp in greatPowers)
