@@ -89,19 +89,19 @@ public class World : MonoBehaviour
 		{
 			// Article rows end in a literal "x" followed by a newline, so plain newlines may
 			// appear inside a row; element 0 is the header and is skipped.
-			string[] temp = articlesCsv.text.Split(new string[] { "x\n" }, StringSplitOptions.None);
-			for (int i = 1; i < temp.Length; i++)
+			string[] rows = articlesCsv.text.Split(new string[] { "x\n" }, StringSplitOptions.None);
+			for (int i = 1; i < rows.Length; i++)
 			{
-				var temp2 = SplitCsvLine(temp[i]).ToList();
-				if (temp2.Count > 0 && temp2[0] != string.Empty)
+				var fields = SplitCsvLine(rows[i]).ToList();
+				if (fields.Count > 0 && fields[0] != string.Empty)
 				{
 					// Rows are padded to 8 fields because AddArticle reads indexes 2 to 7; a
 					// duplicate id in column 0 makes Add throw.
-					while (temp2.Count < 8)
+					while (fields.Count < 8)
 					{
-						temp2.Add(string.Empty);
+						fields.Add(string.Empty);
 					}
-					articlesText.Add(temp2[0], temp2);
+					articlesText.Add(fields[0], fields);
 				}
 			}
 		}
@@ -246,19 +246,19 @@ public class World : MonoBehaviour
 		// Create the list of territories, with their initial population, growth, resources, tech level, national army and great power
 		for (int i = 1; i < lines.Length; i++)
 		{
-			List<string> temp = SplitCsvLine(lines[i]).ToList();
-			if (temp[0] == string.Empty)
+			List<string> fields = SplitCsvLine(lines[i]).ToList();
+			if (fields[0] == string.Empty)
 				continue;
 			Territory territory = ScriptableObject.CreateInstance<Territory>();
-			territory.id = Convert.ToInt32(temp[0]);
-			territory.name = temp[1];
-			territory.population = Convert.ToInt32(temp[4]);
+			territory.id = Convert.ToInt32(fields[0]);
+			territory.name = fields[1];
+			territory.population = Convert.ToInt32(fields[4]);
 			// The growth column is divided by 10 and resources multiplied by 10000: "0.5" gives
 			// 0.05 growth and "3" gives 30000 resources.
-			territory.populationGrowth = (float)Convert.ToDouble(temp[5]) / 10;
-			territory.resources = Convert.ToInt32(temp[6]) * 10000;
-			territory.techLevel = Convert.ToInt32(temp[7]);
-			territory.nationalArmyRate = (float)Convert.ToDouble(temp[9]);
+			territory.populationGrowth = (float)Convert.ToDouble(fields[5]) / 10;
+			territory.resources = Convert.ToInt32(fields[6]) * 10000;
+			territory.techLevel = Convert.ToInt32(fields[7]);
+			territory.nationalArmyRate = (float)Convert.ToDouble(fields[9]);
 			territoryIds[territory.id] = territory;
 			territory.world = this;
 			territories.Add(territory);
@@ -267,11 +267,11 @@ public class World : MonoBehaviour
 				territory.awakened = 1;
 			}
 			// Add the great power
-			if (temp.Count >= 11 && temp[10] != string.Empty)
+			if (fields.Count >= 11 && fields[10] != string.Empty)
 			{
 				foreach (GreatPower gp in greatPowers)
 				{
-					if (gp.name == temp[10])
+					if (gp.name == fields[10])
 					{
 						territory.greatPower = gp;
 						gp.territories.Add(territory);
@@ -284,13 +284,13 @@ public class World : MonoBehaviour
 		// This is done after so that when we are referring to territories we are referring to the objects created earlier. 
 		for (int i = 1; i < lines.Length; i++)
 		{
-			List<string> temp = SplitCsvLine(lines[i]).ToList();
+			List<string> fields = SplitCsvLine(lines[i]).ToList();
 
-			if (temp[0] == string.Empty)
+			if (fields[0] == string.Empty)
 				continue;
 
 			// The borders will be a comma delimited list - so we can split it then search in the hashmap
-			foreach (var s in temp[3].Split(','))
+			foreach (var s in fields[3].Split(','))
 			{
 				int tid = Convert.ToInt32(s.Trim(new[] { ' ' }));
 				// Indexing by i - 1 relies on no row before this one having been skipped, so each
@@ -543,15 +543,15 @@ public class World : MonoBehaviour
 
 	public void AddArticle(string artId, bool isStoryEvent, GreatPower gp1 = null, GreatPower gp2 = null, Territory t1 = null, int number = 0)
 	{
-		List<string> temp = articlesText[artId];
+		List<string> fields = articlesText[artId];
 		// Only columns 2 to 5 get the placeholders {Power_1}, {Power_2}, {country} and {X} filled;
 		// a missing argument becomes empty, {X} becomes "0", and an unknown artId throws.
-		articles.Add(ScriptableObject.CreateInstance<Article>().Init(isStoryEvent, year, temp[2].Replace("{Power_1}", gp1 != null ? gp1.name : string.Empty).Replace("{Power_2}", gp2 != null ? gp2.name : string.Empty).Replace("{country}", t1 != null ? t1.name : string.Empty).Replace("{X}", number.ToString()), 
-													temp[3].Replace("{Power_1}", gp1 != null ? gp1.name : string.Empty).Replace("{Power_2}", gp2 != null ? gp2.name : string.Empty).Replace("{country}", t1 != null ? t1.name : string.Empty).Replace("{X}", number.ToString()), 
-													temp[4].Replace("{Power_1}", gp1 != null ? gp1.name : string.Empty).Replace("{Power_2}", gp2 != null ? gp2.name : string.Empty).Replace("{country}", t1 != null ? t1.name : string.Empty).Replace("{X}", number.ToString()), 
-													temp[5].Replace("{Power_1}", gp1 != null ? gp1.name : string.Empty).Replace("{Power_2}", gp2 != null ? gp2.name : string.Empty).Replace("{country}", t1 != null ? t1.name : string.Empty).Replace("{X}", number.ToString()), 
-													temp[6], 
-													temp[7]));
+		articles.Add(ScriptableObject.CreateInstance<Article>().Init(isStoryEvent, year, fields[2].Replace("{Power_1}", gp1 != null ? gp1.name : string.Empty).Replace("{Power_2}", gp2 != null ? gp2.name : string.Empty).Replace("{country}", t1 != null ? t1.name : string.Empty).Replace("{X}", number.ToString()), 
+													fields[3].Replace("{Power_1}", gp1 != null ? gp1.name : string.Empty).Replace("{Power_2}", gp2 != null ? gp2.name : string.Empty).Replace("{country}", t1 != null ? t1.name : string.Empty).Replace("{X}", number.ToString()), 
+													fields[4].Replace("{Power_1}", gp1 != null ? gp1.name : string.Empty).Replace("{Power_2}", gp2 != null ? gp2.name : string.Empty).Replace("{country}", t1 != null ? t1.name : string.Empty).Replace("{X}", number.ToString()), 
+													fields[5].Replace("{Power_1}", gp1 != null ? gp1.name : string.Empty).Replace("{Power_2}", gp2 != null ? gp2.name : string.Empty).Replace("{country}", t1 != null ? t1.name : string.Empty).Replace("{X}", number.ToString()), 
+													fields[6], 
+													fields[7]));
 	}
 
 	public void CheckEvents(string type, GreatPower gp1 = null, GreatPower gp2 = null, Territory t1 = null, int number = 0)
